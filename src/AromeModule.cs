@@ -3,7 +3,6 @@ using FendaVia.Influx.Module;
 using FendaVia.Influx.Radcast.MeteoFrance.Arome;
 using Lordetro.Em2s.Application.BuildingBlocks.Modularity;
 using Lordetro.Em2s.Application.Configurator;
-using Lordetro.Em2s.Application.Configurator.Modularity;
 
 namespace FendaVia.Influx.Radcast
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Runtime.Serialization;
 using FendaVia.Em2s;
 using FendaVia.Em2s.Configuration;
-using FendaVia.Em2s.Core;
 using FendaVia.Em2s.TimeSeries;
 using FendaVia.Influx.Entities;
 using FendaVia.Influx.Execution;

@@ -2,7 +2,6 @@ using FendaVia.Em2s.Runtime;
 using FendaVia.Influx.Module;
 using Lordetro.Em2s.Application.BuildingBlocks.Modularity;
 using Lordetro.Em2s.Application.Configurator;
-using Lordetro.Em2s.Application.Configurator.Modularity;
 
 namespace FendaVia.Influx.Radcast
 {

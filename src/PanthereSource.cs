@@ -198,7 +198,7 @@ namespace FendaVia.Influx.Radcast
             List<FtpFile> files = Provider.GetFiles(ftpContext, untilDate, FileNameFilter);
 
             // downloading the files
-            List<string> zips = Provider.DownloadFilesTo(ftpContext, files, InfluxEnvironment.TempDirectory);
+            List<string> zips = Provider.DownloadFilesTo(ftpContext, files, InfluxEnvironment.TempDirectory, false);
             progressFiles.ReportEnd();
 
             // Processing the files

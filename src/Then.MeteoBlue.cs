@@ -5,10 +5,8 @@ namespace FendaVia.Influx.Radcast
     using Newtonsoft.Json.Linq;
     using FendaVia.Em2s;
     using FendaVia.Em2s.TimeSeries;
-    using FendaVia.Em2s.TimeSeries.Validation;
     using FendaVia.Influx.Spatial;
     using FendaVia.Influx.TimeSeries;
-    using FendaVia.Influx.TimeSeries.Validation;
     using System;
     using System.Collections.Generic;
     using System.ComponentModel.DataAnnotations;

@@ -1,6 +1,5 @@
 using System.Linq.Expressions;
 using FendaVia.Em2s;
-using Lordetro.Em2s.Application.Bootstrap.Container;
 using Lordetro.Em2s.Configuration.Services;
 
 namespace FendaVia.Influx.Radcast.MeteoFrance;

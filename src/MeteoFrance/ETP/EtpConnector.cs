@@ -5,7 +5,6 @@ using System.Runtime.Serialization;
 using System.Diagnostics;
 
 using FendaVia.Em2s;
-using FendaVia.Em2s.Connectors;
 using FendaVia.Em2s.TimeSeries;
 using FendaVia.Influx;
 using FendaVia.Influx.Entities;

@@ -1,7 +1,5 @@
 using FendaVia.Em2s;
 using FendaVia.Em2s.Configuration;
-using FendaVia.Em2s.Connectors;
-using FendaVia.Em2s.TimeSeries.Persistence;
 using FendaVia.Influx.Execution;
 using FendaVia.Influx.Radcast.FTP;
 using System;

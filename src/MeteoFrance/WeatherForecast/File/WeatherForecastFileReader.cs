@@ -6,7 +6,7 @@ namespace FendaVia.Influx.Radcast.MeteoFrance.WeatherForecast.File
     using System.Globalization;
     using System.IO;
     using System.Linq;
-    using global::MeteoFrance.Resources;
+    using FendaVia.Influx.Radcast.MeteoFrance;
     using FendaVia.Em2s;
     using FendaVia.Em2s.TimeSeries;
     using FendaVia.Influx.TimeSeries;
