@@ -1,0 +1,100 @@
+using System.Diagnostics;
+using System.Net;
+using System.Net.Sockets;
+using FendaVia.Em2s;
+using FendaVia.Em2s.TimeSeries;
+using FendaVia.Influx.Execution;
+using FendaVia.Influx.Execution.TasksManagement;
+
+namespace Radcast.Tests;
+
+/// <summary>A folder of its own under the temp path, deleted at the end of the test.</summary>
+public sealed class TempFolder : IDisposable
+{
+    public TempFolder()
+    {
+        Path = Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "radcast-" + Guid.NewGuid().ToString("N"))).FullName;
+    }
+
+    public string Path { get; }
+
+    public string File(string name, string content)
+    {
+        string path = System.IO.Path.Combine(Path, name);
+        System.IO.File.WriteAllText(path, content);
+        return path;
+    }
+
+    public void Dispose() => Directory.Delete(Path, true);
+}
+
+/// <summary>A python3-pyftpdlib server on 127.0.0.1 serving a folder, for one test.</summary>
+public sealed class FtpServer : IDisposable
+{
+    private readonly Process process;
+
+    public FtpServer(string folder)
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        process = Process.Start(new ProcessStartInfo("/usr/bin/python3", $"-m pyftpdlib -i 127.0.0.1 -p {port} -d {folder} -u user -P pass") { RedirectStandardError = true, RedirectStandardOutput = true });
+        Url = $"ftp://127.0.0.1:{port}/";
+        for (int i = 0; i < 100; i++)
+        {
+            try
+            {
+                using var client = new TcpClient("127.0.0.1", port);
+                return;
+            }
+            catch (SocketException)
+            {
+                Thread.Sleep(100);
+            }
+        }
+
+        throw new InvalidOperationException("the FTP server did not start");
+    }
+
+    public string Url { get; }
+
+    public void Dispose()
+    {
+        process.Kill();
+        process.WaitForExit();
+    }
+}
+
+public static class Platform
+{
+    public static string Stamp(DateTime time, string format = "yyyyMMddHHmmss") => time.ToString(format, System.Globalization.CultureInfo.InvariantCulture);
+
+    /// <summary>Now, to the minute, so that stamps without seconds stay exact.</summary>
+    public static DateTime Minute(int minutesFromNow)
+    {
+        DateTime now = DateTimeHelper.UtcNowInSeconds.AddMinutes(minutesFromNow);
+        return now.AddSeconds(-now.Second);
+    }
+
+    public static TaskExecutionContext Run(EntityStore store, ITask task)
+    {
+        var context = new TaskExecutionContext(store, "test");
+        task.Execute(context);
+        return context;
+    }
+
+    public static double?[,] Cells(SpatialField field)
+    {
+        var cells = new double?[field.XLength, field.YLength];
+        for (int x = 0; x < field.XLength; x++)
+        {
+            for (int y = 0; y < field.YLength; y++)
+            {
+                cells[x, y] = field[x, y];
+            }
+        }
+
+        return cells;
+    }
+}
