@@ -203,7 +203,7 @@ namespace FendaVia.Influx.Radcast
 
             // Processing the files
             List<string> processedFiles = new List<string>();
-            // The index is never incremented, so the reported percentage stays at zero.
+            // Counts the files handled, for the reported percentage.
             int index = 0;
             try
             {
@@ -215,7 +215,7 @@ namespace FendaVia.Influx.Radcast
                         {
                             string treatmentOperation = string.Format(PanthereResources.ProcessingFile, downloadedFileName);
                             // Processing is scaled to 95 percent of the progress bar.
-                            double percentage = index * 95.0 / zips.Count;
+                            double percentage = index++ * 95.0 / zips.Count;
                             progressTreatmentFile.ReportProgress(percentage, treatmentOperation);
                             TraceSource.TraceEvent(TraceEventType.Verbose, 0, treatmentOperation);
                             PanthereZip panthereZip = PanthereFileReader.ProcessZip(downloadedFileName, this, computeDispatcher);

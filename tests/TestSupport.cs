@@ -8,12 +8,13 @@ using FendaVia.Influx.Execution.TasksManagement;
 
 namespace Radcast.Tests;
 
-/// <summary>A folder of its own under the temp path, deleted at the end of the test.</summary>
+/// <summary>A folder of its own under the temp path, deleted at the end of the test; its name has
+/// no digits, as the readers look for stamps in whole paths.</summary>
 public sealed class TempFolder : IDisposable
 {
     public TempFolder()
     {
-        Path = Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "radcast-" + Guid.NewGuid().ToString("N"))).FullName;
+        Path = Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "radcast-" + string.Concat(Guid.NewGuid().ToString("N").Select(c => (char)('a' + (c % 16)))))).FullName;
     }
 
     public string Path { get; }

@@ -43,7 +43,7 @@ namespace FendaVia.Influx.Radcast.FTP
                 Uri uri = new Uri(context.Url);
 
 
-                String connectMessage = String.Format(FTPResourceUI.Connecting, context.Credentials.UserName);
+                String connectMessage = String.Format(FTPResourceUI.Connecting, context.Url, context.Credentials.UserName);
                 context.Progress.ReportOperation(connectMessage);
                 TraceSource.TraceInformation(connectMessage);
 

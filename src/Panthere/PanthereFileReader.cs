@@ -167,10 +167,10 @@ namespace FendaVia.Influx.Radcast.Panthere
                 while(!reader.EndOfStream)
                 {
                     if(currentRow >= grid.Rows)
-                        throw new InvalidDataException(string.Format(PanthereResources.InvalidRowCount, grid.Rows));
+                        throw new InvalidDataException(string.Format(PanthereResources.InvalidRowCount, grid.Rows, currentRow + 1));
                     string[] datas = reader.ReadLine().Split(delimiters, StringSplitOptions.RemoveEmptyEntries);
                     if(datas.Length != grid.Columns)
-                        throw new InvalidDataException(string.Format(PanthereResources.InvalidColumnCount, grid.Columns, currentRow));
+                        throw new InvalidDataException(string.Format(PanthereResources.InvalidColumnCount, grid.Columns, datas.Length));
                     for(int i = 0; i < grid.Columns; i++)
                     {
                         double? value = double.Parse(datas[i], CultureInfo.InvariantCulture);
