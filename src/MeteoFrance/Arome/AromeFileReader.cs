@@ -200,7 +200,7 @@ namespace FendaVia.Influx.Radcast.MeteoFrance.Arome
                     // Columns is 0, so only empty lines pass.
                     if (lineVals.Length > grid.Columns || (grid.Columns > 0 && lineVals.Length < grid.Columns))
                     {
-                        throw new InvalidDataException(string.Format(PanthereResources.InvalidColumnCount, grid.Columns));
+                        throw new InvalidDataException(string.Format(PanthereResources.InvalidColumnCount, grid.Columns, lineVals.Length));
                     }
 
                     if (grid.Columns > 0 && currentRow < 0)
