@@ -124,16 +124,17 @@ foreach (var (name, task) in tasks)
 }
 
 // 4. The series and their samples
-var series = store.Entities.OfType<InfluxEntity>().Concat(store.GetEntities<WeatherStation>().Select(s => s.PrecipitationTimeSeries));
-foreach (InfluxEntity entity in series)
+var series = store.Entities.OfType<InfluxEntity>().Select(e => (e.Name, Entity: e))
+    .Concat(store.GetEntities<WeatherStation>().Select(s => (s.Name + " precipitation", Entity: (InfluxEntity)s.PrecipitationTimeSeries)));
+foreach (var (name, entity) in series)
 {
     if (entity is TimeSeriesBase<double> scalar)
     {
-        Print(entity, scalar.Source, s => s.Value.ToString(CultureInfo.InvariantCulture));
+        Print(name, scalar.Source, s => s.Value.ToString(CultureInfo.InvariantCulture));
     }
     else if (entity is TimeSeriesBase<SpatialField> spatial)
     {
-        Print(entity, spatial.Source, s => $"{s.Value.XLength}x{s.Value.YLength} sum={Sum(s.Value).ToString(CultureInfo.InvariantCulture)}");
+        Print(name, spatial.Source, s => $"{s.Value.XLength}x{s.Value.YLength} sum={Sum(s.Value).ToString(CultureInfo.InvariantCulture)}");
     }
 }
 
@@ -231,10 +232,10 @@ InfluxDataConnector AddMeteoBlue()
     return meteoBlue;
 }
 
-static void Print<TValue>(InfluxEntity timeSeries, TimeSeriesDataConnectorSource<TValue> source, Func<DataSample<TValue>, string> value)
+static void Print<TValue>(string name, TimeSeriesDataConnectorSource<TValue> source, Func<DataSample<TValue>, string> value)
 {
     var samples = source?.Samples ?? [];
-    Console.WriteLine($"series {timeSeries.Name}: {samples.Count} samples" + (samples.Count == 0 ? string.Empty
+    Console.WriteLine($"series {name}: {samples.Count} samples" + (samples.Count == 0 ? string.Empty
         : $", first {samples.Min(s => s.Time):u}, last {samples.Max(s => s.Time):u}, forecast reference {source.ForecastReferenceTime:u}"));
     foreach (DataSample<TValue> sample in samples)
     {
