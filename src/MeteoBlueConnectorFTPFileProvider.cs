@@ -63,6 +63,29 @@ namespace FendaVia.Influx.Radcast
         public bool UseProxy { get; set; }
 
         /// <summary>
+        /// Downloads the files kept for the location into the platform's temp directory and
+        /// returns their paths.
+        /// </summary>
+        public override List<string> GetFiles(DateTime forecastTime, Location location)
+        {
+            var paths = new List<string>();
+            foreach (var fileName in base.GetFiles(forecastTime, location))
+            {
+                var path = Path.Combine(InfluxEnvironment.TempDirectory, fileName);
+                using (var resp = (FtpWebResponse)CreateFtpRequest(FilePath.TrimEnd('/') + "/" + fileName, WebRequestMethods.Ftp.DownloadFile).GetResponse())
+                using (var respStream = resp.GetResponseStream())
+                using (var file = File.Create(path))
+                {
+                    respStream.CopyTo(file);
+                }
+
+                paths.Add(path);
+            }
+
+            return paths;
+        }
+
+        /// <summary>
         /// Gets the list of files.
         /// </summary>
         protected override List<string> GetListOfFiles()

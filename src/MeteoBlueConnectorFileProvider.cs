@@ -80,8 +80,7 @@ namespace FendaVia.Influx.Radcast
         /// <inheritdoc />
         public override List<string> GetFiles(DateTime forecastTime, Location location)
         {
-            // The list holds bare file names without folder paths, unlike the web service
-            // provider, which returns full paths.
+            // The list holds the files' paths, as the web service provider's does.
             var locationslist = new List<string>();
 
             var files = GetListOfFiles();
@@ -99,8 +98,7 @@ namespace FendaVia.Influx.Radcast
                 // name must parse to exactly the location's values.
                 if (dt >= forecastTime.Subtract(timespan) && fileLocation != null && fileLocation.Latitude == location.Latitude && fileLocation.Longitude == location.Longitude)
                 {
-                    var fileShortName = Path.GetFileName(file);
-                    locationslist.Add(fileShortName);
+                    locationslist.Add(file);
                 }
             }
 

@@ -49,7 +49,8 @@ public class WeatherForecastTests
         using var folder = new TempFolder();
         DateTime issue = Minute(-30);
         DateTime first = issue.AddHours(1);
-        folder.File("forecast.xml", Xml(issue, Prevs(first)));
+        var prevs = Prevs(first);
+        folder.File("forecast.xml", Xml(issue, prevs));
         var store = new EntityStore();
         var station = new WeatherStation { Name = "Bordeaux" };
         var connector = new WeatherForecastConnector { Name = "forecast", WeatherStation = station, Url = folder.Path, FileNameFilter = "*.xml" };
@@ -60,8 +61,8 @@ public class WeatherForecastTests
         Run(store, connector);
         Run(store, connector);
 
-        // 39 hourly values, 14 RR3 totals over 3 hours, 12 RR6 totals over 6 hours
-        Assert.Equal(39 + (14 * 3) + (12 * 6), source.Samples.Count);
+        // the hourly values, the RR3 totals over 3 hours, the RR6 totals but two over 6 hours
+        Assert.Equal(prevs.Count(p => p[1] != "") + (prevs.Count(p => p[2] != "") * 3) + ((prevs.Count(p => p[3] != "") - 2) * 6), source.Samples.Count);
         Assert.Equal(first, source.Samples[0].Time);
         DateTime firstRR3 = first.Date.AddDays(2).AddHours(3);
         Assert.Equal([2.0, 2.0, 2.0], source.Samples.Where(s => s.Time > firstRR3.AddHours(-3) && s.Time <= firstRR3).Select(s => s.Value));
