@@ -19,8 +19,6 @@ namespace FendaVia.Em2s
         public double Latitude { get; set; }
 
         public double Longitude { get; set; }
-
-        public override string ToString() => FormattableString.Invariant($"{Latitude},{Longitude}");
     }
 
     public class Quantity : InfluxEntity

@@ -2,7 +2,6 @@ using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
 using FendaVia.Em2s;
-using FendaVia.Em2s.TimeSeries;
 using FendaVia.Influx.Execution;
 using FendaVia.Influx.Execution.TasksManagement;
 
@@ -83,19 +82,5 @@ public static class Platform
         var context = new TaskExecutionContext(store, "test");
         task.Execute(context);
         return context;
-    }
-
-    public static double?[,] Cells(SpatialField field)
-    {
-        var cells = new double?[field.XLength, field.YLength];
-        for (int x = 0; x < field.XLength; x++)
-        {
-            for (int y = 0; y < field.YLength; y++)
-            {
-                cells[x, y] = field[x, y];
-            }
-        }
-
-        return cells;
     }
 }
