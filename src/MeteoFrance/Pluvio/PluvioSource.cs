@@ -228,7 +228,7 @@ namespace FendaVia.Influx.Radcast.MeteoFrance.Pluvio
             {
                 var message = string.Format(PluvioResources.ProcessingFile, fileName);
                 // Progress for processing goes up to 95 percent of the subtask across files.
-                var progress = (fileIndex * 95.0) / filePaths.Count;
+                var progress = (fileIndex++ * 95.0) / filePaths.Count;
                 processingTask.ReportProgress(progress, message);
                 TraceSource.TraceEvent(TraceEventType.Verbose, 0, message);
 
