@@ -128,7 +128,7 @@ namespace FendaVia.Influx.Radcast
                          .Select(t => new FileInfo(t))
                          .Where(t => t.LastWriteTimeUtc > lastAcquisition && t.Length > 8000)
                          .OrderBy(t => t.LastWriteTimeUtc)
-                         .OrderBy(t => t.FullName).ToArray())
+                         .ThenBy(t => t.FullName).ToArray())
             {
                 TraceSource.TraceVerbose("Processing {0}", fileInfo.FullName);
                 // Extraction uses the file name and directory; the returned names are then opened

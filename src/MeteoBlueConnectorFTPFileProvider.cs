@@ -63,6 +63,11 @@ namespace FendaVia.Influx.Radcast
         public bool UseProxy { get; set; }
 
         /// <summary>
+        /// The files downloaded since the directory was last emptied.
+        /// </summary>
+        private List<string> downloads;
+
+        /// <summary>
         /// Downloads the files kept for the location into the platform's temp directory and
         /// returns their paths.
         /// </summary>
@@ -80,9 +85,20 @@ namespace FendaVia.Influx.Radcast
                 }
 
                 paths.Add(path);
+                (downloads ??= new List<string>()).Add(path);
             }
 
             return paths;
+        }
+
+        /// <summary>
+        /// Deletes the files downloaded since the last call.
+        /// </summary>
+        public override bool EmptyDirectory()
+        {
+            downloads?.ForEach(File.Delete);
+            downloads?.Clear();
+            return true;
         }
 
         /// <summary>
@@ -169,13 +185,13 @@ namespace FendaVia.Influx.Radcast
                         // NLST returns one name per line. Splitting on CRLF only means a server
                         // that ends lines with LF alone returns a single combined entry.
                         var files = sr.ReadToEnd().Split(pattern, StringSplitOptions.RemoveEmptyEntries);
-                        // The pattern is turned into a plain substring by removing every "*". For
-                        // example, "meteoblue_*.json" becomes "meteoblue_.json", which is then
-                        // searched for without regard to case.
-                        var ext = extension.Replace("*", String.Empty); //sandbox_1669936023*.json
+                        // Each "*" of the pattern stands for any run of characters, and the pattern
+                        // is searched for in the name without regard to case. For example,
+                        // "meteoblue_*.json" keeps "meteoblue_45.2_2.7.json".
+                        var ext = Regex.Escape(extension).Replace(@"\*", ".*"); //sandbox_1669936023*.json
                         // The Where is lazy, but it runs over an array that is already fully read,
                         // so it is safe to enumerate after the response is disposed.
-                        fileNames = files.Where(f => f.IndexOf(ext, StringComparison.InvariantCultureIgnoreCase) >= 0);
+                        fileNames = files.Where(f => Regex.IsMatch(f, ext, RegexOptions.IgnoreCase | RegexOptions.CultureInvariant));
                     }
                 }
             }

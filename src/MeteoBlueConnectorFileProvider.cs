@@ -127,11 +127,14 @@ namespace FendaVia.Influx.Radcast
             if (reg.Success)
             {
                 // The match must hold latitude and longitude separated by "_". A match without "_"
-                // throws an index error, and a value that is not a number throws a format error.
+                // or with a value that is not a number gives no location.
                 var latlong = reg.Value.Split(new[] { "_" }, StringSplitOptions.RemoveEmptyEntries);
                 // The invariant culture is used so that "41.5" parses the same way on machines
                 // that use a decimal comma.
-                return new Location(double.Parse(latlong[0], CultureInfo.InvariantCulture), double.Parse(latlong[1], CultureInfo.InvariantCulture));
+                if (latlong.Length > 1 && double.TryParse(latlong[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var latitude) && double.TryParse(latlong[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var longitude))
+                {
+                    return new Location(latitude, longitude);
+                }
             }
             return null;
         }

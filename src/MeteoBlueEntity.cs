@@ -129,11 +129,11 @@ namespace FendaVia.Influx.Radcast
             var result = Find(context, this, model, parameter);
             var residentialGridCriteria = new Em2s.ObjectCriteria();
             residentialGridCriteria.Types.Add(typeof(RectangularRegularySpacedSpatialGrid));
-            // This reads GridReference.Id.Value, so saving with an unset grid reference throws
-            // here; OnValidate only checks that the reference object exists.
+            // This reads GridReference.Id.Value; OnValidate reports a grid reference that is not
+            // set.
             var residentialGrid = context.Repository.Get<RectangularRegularySpacedSpatialGrid>(GridReference.Id.Value);
             // When no series exists yet and the grid cannot be loaded, the method returns null
-            // with updategridonly false, and the caller passes that null on to Add.
+            // with updategridonly false, and the caller adds nothing.
             if (result == null)
             {
                 updategridonly = false;
@@ -174,16 +174,16 @@ namespace FendaVia.Influx.Radcast
         /// <param name="context">the validation context</param>
         protected override void OnValidate(Em2s.IObjectValidationContext context)
         {
-            // Only the reference objects are checked for null. The constructor always creates
-            // them, so an empty reference or an empty Models list passes these checks.
+            // The constructor always creates the reference objects, so a reference is checked for
+            // the entity it points to. An empty Models list passes these checks.
             base.OnValidate(context);
-            if (ConnectorReference == null)
+            if (ConnectorReference?.Id == null)
                 context.AddError(new Em2s.ObjectValidationError(Em2s.ObjectValidationErrorType.NotSet, "Connector must not be null."));
-            if (GridReference == null)
+            if (GridReference?.Id == null)
                 context.AddError(new Em2s.ObjectValidationError(Em2s.ObjectValidationErrorType.NotSet, "Grid must not be null."));
             if (Models == null)
                 context.AddError(new Em2s.ObjectValidationError(Em2s.ObjectValidationErrorType.NotSet, "One or more models must be specified."));
-            if (MeteoBlueParametersReference == null)
+            if (MeteoBlueParametersReference?.Id == null)
                 context.AddError(new Em2s.ObjectValidationError(Em2s.ObjectValidationErrorType.NotSet, "Parameters must not be null."));
         }
 
@@ -248,6 +248,11 @@ namespace FendaVia.Influx.Radcast
                         {
                             var updategridonly = false;
                             var sts = ConstructSpatialTimeSeries(context, model, parameter, out updategridonly);
+                            if (sts == null)
+                            {
+                                continue;
+                            }
+
                             if (!updategridonly)
                             {
                                 repo.Add(sts);

@@ -27,7 +27,7 @@ namespace FendaVia.Influx.Radcast
         /// </summary>
         public static readonly TraceSource TraceSource = Consts.Create();
 
-        private readonly IFTPProvider Provider;
+        private IFTPProvider Provider;
 
         /// <inheritdoc />
         public PanthereSource()
@@ -39,6 +39,15 @@ namespace FendaVia.Influx.Radcast
             UseSsl = false;
             // Default shift of -300 seconds, so forecast times move five minutes earlier.
             TimeOffsetSeconds = -300;
+        }
+
+        /// <summary>
+        ///     Deserialization skips the constructor, so the provider is created here.
+        /// </summary>
+        [OnDeserializing]
+        private void OnDeserializing(StreamingContext context)
+        {
+            Provider = new FTPProvider();
         }
 
         /// <summary>

@@ -64,12 +64,14 @@ public class EtpPluvioTests
     }
 
     [Fact]
-    public void A_location_or_gauge_that_no_row_has_saves_nothing_but_the_files_are_handled()
+    public void A_location_or_gauge_that_no_row_has_or_a_file_of_the_header_alone_saves_nothing_but_the_files_are_handled()
     {
         using var folder = new TempFolder();
         DateTime stamp = DateTimeHelper.UtcNowInSeconds.AddMinutes(-10);
         File.WriteAllText(Path.Combine(folder.Path, $"ETP_{Stamp(stamp)}.csv"), Etp(stamp.Date, 1), Encoding.Latin1);
         folder.File($"RR_{Stamp(stamp)}.csv", $"POSTE;NOM;DATE;RR\n33000000;Other;{Stamp(stamp, "yyyyMMddHH")};7\n");
+        folder.File($"ETP_HEADER_{Stamp(stamp)}.csv", "LONGITUDE;LATITUDE;DATE;ETP\n");
+        folder.File($"RR_HEADER_{Stamp(stamp)}.csv", "POSTE;NOM;DATE;RR\n");
         var etpConnector = new EtpConnector();
         var etp = new EtpSource { DataConnector = etpConnector, Url = folder.Path, FileNameFilter = "ETP_*", LocationFilter = new Location(44, 2.5) };
         var pluvioConnector = new PluvioConnector();

@@ -102,7 +102,7 @@ public class MeteoBlueTests
         entity.Grid.Cells.ToList().ForEach(c => folder.File(FileName(c), Json(c)));
         using var server = new FtpServer(folder.Path);
         var provider = (MeteoBlueConnectorFTPFileProvider)connector.Provider;
-        (provider.FilePath, provider.Username, provider.Password, provider.FileNamePattern) = (server.Url, "user", "pass", "*.json");
+        (provider.FilePath, provider.Username, provider.Password, provider.FileNamePattern) = (server.Url, "user", "pass", "2*.json");
         (provider.DateRegex, provider.DatePattern, provider.LocationRegex) = (@"\d{14}", "yyyyMMddHHmmss", @"(?<=_)[\d.]+_[\d.]+(?=\.json)");
 
         RunAndAssertTheFourSeries(store, connector);

@@ -1,4 +1,5 @@
 using System.IO.Compression;
+using System.Net;
 using FendaVia.Em2s;
 using FendaVia.Em2s.TimeSeries;
 using FendaVia.Influx;
@@ -86,6 +87,52 @@ public class PanthereTests
         Assert.Equal(stamp.AddMinutes(-5 + 5), sample.Time);
         Assert.Equal(4, sample.Value[0, 0]);
         Assert.Contains($"Connexion FTP sur :{server.Url}, utilisateur :user", context.Progress.SubTasks[0].Operations);
+    }
+
+    /// <summary>An FTP server whose transfers drop after the first block of a file.</summary>
+    private const string DroppingServer = """
+        import sys
+        from pyftpdlib.authorizers import DummyAuthorizer
+        from pyftpdlib.filesystems import AbstractedFS
+        from pyftpdlib.handlers import FTPHandler
+        from pyftpdlib.servers import FTPServer
+
+        class Dropped:
+            def __init__(self, file):
+                self.file, self.name, self.closed = file, file.name, False
+            def read(self, size):
+                if self.file.tell() > 0:
+                    raise OSError('connection dropped')
+                return self.file.read(size)
+            def close(self):
+                self.file.close()
+                self.closed = True
+
+        class FileSystem(AbstractedFS):
+            def open(self, filename, mode):
+                return Dropped(super().open(filename, mode))
+
+        authorizer = DummyAuthorizer()
+        authorizer.add_user('user', 'pass', sys.argv[2])
+        FTPHandler.authorizer, FTPHandler.abstracted_fs, FTPHandler.use_sendfile = authorizer, FileSystem, False
+        FTPServer(('127.0.0.1', int(sys.argv[1])), FTPHandler).serve_forever()
+        """;
+
+    [Fact]
+    public void An_FTP_download_that_drops_partway_fails_and_leaves_no_truncated_file()
+    {
+        using var folder = new TempFolder();
+        using var output = new TempFolder();
+        DateTime stamp = DateTimeHelper.UtcNowInSeconds;
+        string name = $"DATA_{Stamp(stamp)}.txt";
+        folder.File(name, new string('x', 200_000));
+        using var server = new FtpServer(folder.Path, DroppingServer);
+        var provider = new FTPProvider();
+        var ftp = new FTPContext("user", "pass", server.Url, false, new TaskExecutionContext(new EntityStore(), "ftp"), new TaskProgress("ftp"), false);
+        var files = provider.GetFiles(ftp, stamp.AddMinutes(-1), ".txt");
+
+        Assert.Throws<WebException>(() => provider.DownloadFilesTo(ftp, files, output.Path, false));
+        Assert.Empty(Directory.GetFiles(output.Path));
     }
 
     [Fact]

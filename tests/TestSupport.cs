@@ -28,18 +28,21 @@ public sealed class TempFolder : IDisposable
     public void Dispose() => Directory.Delete(Path, true);
 }
 
-/// <summary>A python3-pyftpdlib server on 127.0.0.1 serving a folder, for one test.</summary>
+/// <summary>A python3-pyftpdlib server on 127.0.0.1 serving a folder, for one test; or the server
+/// that a python script given with its port and folder sets up.</summary>
 public sealed class FtpServer : IDisposable
 {
     private readonly Process process;
 
-    public FtpServer(string folder)
+    public FtpServer(string folder, string script = null)
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
         int port = ((IPEndPoint)listener.LocalEndpoint).Port;
         listener.Stop();
-        process = Process.Start(new ProcessStartInfo("/usr/bin/python3", $"-m pyftpdlib -i 127.0.0.1 -p {port} -d {folder} -u user -P pass") { RedirectStandardError = true, RedirectStandardOutput = true });
+        var start = new ProcessStartInfo("/usr/bin/python3", script == null ? ["-m", "pyftpdlib", "-i", "127.0.0.1", "-p", $"{port}", "-d", folder, "-u", "user", "-P", "pass"] : ["-c", script, $"{port}", folder]);
+        start.RedirectStandardError = start.RedirectStandardOutput = true;
+        process = Process.Start(start);
         Url = $"ftp://127.0.0.1:{port}/";
         for (int i = 0; i < 100; i++)
         {

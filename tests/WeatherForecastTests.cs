@@ -38,10 +38,13 @@ public class WeatherForecastTests
 
     private static string Local(DateTime utc) => utc.ToLocalTime().ToString("yyyyMMddHHmm", CultureInfo.InvariantCulture);
 
-    /// <summary>The file, indented as the service writes it.</summary>
+    /// <summary>The file, its rows and their values written one after the other, an empty value as an
+    /// empty element.</summary>
     private static string Xml(DateTime issue, List<string[]> prevs) =>
         $"<?xml version=\"1.0\"?>\n<previsions>\n<dateheure>{issue.ToLocalTime().ToString("dd/MM/yyyy - HH'h'mm' loc.'", CultureInfo.InvariantCulture)}</dateheure>\n" +
-        string.Concat(prevs.Select(p => $"<prev>\n  {(p[0] == null ? "" : $"<VALIDITE>{p[0]}</VALIDITE>")}\n  <RR>{p[1]}</RR>\n  <RR3>{p[2]}</RR3>\n  <RR6>{p[3]}</RR6>\n</prev>\n")) + "</previsions>\n";
+        string.Concat(prevs.Select(p => $"<prev>{(p[0] == null ? "" : $"<VALIDITE>{p[0]}</VALIDITE>")}{Element("RR", p[1])}{Element("RR3", p[2])}{Element("RR6", p[3])}</prev>")) + "\n</previsions>\n";
+
+    private static string Element(string name, string value) => value == "" ? $"<{name}/>" : $"<{name}>{value}</{name}>";
 
     [Fact]
     public void Saving_gives_the_station_a_series_and_a_run_saves_the_hourly_forecast()

@@ -138,42 +138,52 @@ namespace FendaVia.Influx.Radcast.FTP
                     // request is created.
                     context.Url = url;
                     String downloadingMessage = String.Format(FTPResourceUI.DownloadingFile, url);
-                    // Progress spreads over 10 to 109 by file index. For 4 files the reported
-                    // values are 10, 34.75, 59.5 and 84.25.
-                    double progress = 10d + 99d * progressCount++ / files.Count;
+                    // Progress spreads over 10 to 100 by file index. For 4 files the reported
+                    // values are 10, 32.5, 55 and 77.5.
+                    double progress = 10d + 90d * progressCount++ / files.Count;
                     context.Progress.ReportProgress(progress, downloadingMessage);
                     TraceSource.TraceEvent(TraceEventType.Verbose, 0, downloadingMessage);
 
                     FtpWebRequest request = FTPHelper.CreateFTPRequest(context, WebRequestMethods.Ftp.DownloadFile);
-                    using (FtpWebResponse response = (FtpWebResponse)request.GetResponse())
+                    try
                     {
-                        // ContentLength may be -1 when the server does not send a size. The loop
-                        // below never relies on it.
-                        long totalBytes = response.ContentLength;
-                        int BUFFER_SIZE = 2048;
-                        byte[] buffer = new byte[BUFFER_SIZE];
-                        using (Stream srcStream = response.GetResponseStream())
+                        using (FtpWebResponse response = (FtpWebResponse)request.GetResponse())
                         {
-                            // FileMode.Create truncates any file that is still present.
-                            // FileShare.Read lets readers open the file while it is being written.
-                            using (FileStream fileStream = new FileStream(fileOutputPath, FileMode.Create, FileAccess.Write, FileShare.Read))
+                            // ContentLength may be -1 when the server does not send a size. The loop
+                            // below never relies on it.
+                            long totalBytes = response.ContentLength;
+                            int BUFFER_SIZE = 2048;
+                            byte[] buffer = new byte[BUFFER_SIZE];
+                            using (Stream srcStream = response.GetResponseStream())
                             {
-                                long total = 0;
-                                int bytesRead = srcStream.Read(buffer, 0, BUFFER_SIZE);
-
-                                // Read returns 0 only at end of stream. Each pass writes exactly
-                                // the bytesRead bytes filled in the buffer.
-                                while (bytesRead > 0)
+                                // FileMode.Create truncates any file that is still present.
+                                // FileShare.Read lets readers open the file while it is being written.
+                                using (FileStream fileStream = new FileStream(fileOutputPath, FileMode.Create, FileAccess.Write, FileShare.Read))
                                 {
-                                    //Il faut ecrire buffer et pas un nouveau buffer sinon cela double la taille du fichier.
-                                    fileStream.Write(buffer, 0, bytesRead);
-                                    total += bytesRead;
-                                    bytesRead = srcStream.Read(buffer, 0, BUFFER_SIZE);
-                                }
+                                    long total = 0;
+                                    int bytesRead = srcStream.Read(buffer, 0, BUFFER_SIZE);
 
-                                list.Add(fileOutputPath);
+                                    // Read returns 0 only at end of stream. Each pass writes exactly
+                                    // the bytesRead bytes filled in the buffer.
+                                    while (bytesRead > 0)
+                                    {
+                                        //Il faut ecrire buffer et pas un nouveau buffer sinon cela double la taille du fichier.
+                                        fileStream.Write(buffer, 0, bytesRead);
+                                        total += bytesRead;
+                                        bytesRead = srcStream.Read(buffer, 0, BUFFER_SIZE);
+                                    }
+
+                                    list.Add(fileOutputPath);
+                                }
                             }
                         }
+                    }
+                    catch
+                    {
+                        // A transfer that fails partway leaves no truncated file behind, so a later
+                        // run downloads it again instead of keeping it as an existing file.
+                        File.Delete(fileOutputPath);
+                        throw;
                     }
                 }
             }

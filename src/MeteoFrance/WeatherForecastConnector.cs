@@ -24,7 +24,7 @@ public class WeatherForecastConnector : InfluxDataConnector, IScheduledTask
 {
     private static readonly TraceSource TraceSource = Consts.Create();
 
-    private readonly IFTPProvider provider;
+    private IFTPProvider provider;
 
     public WeatherForecastConnector()
     {
@@ -34,6 +34,15 @@ public class WeatherForecastConnector : InfluxDataConnector, IScheduledTask
         // The default lookback is three hours. ExecuteTask never goes further back than this, even
         // on the first run.
         MaximumAcquisitionHistory = TimeSpan.FromHours(3);
+    }
+
+    /// <summary>
+    /// Deserialization skips the constructor, so the provider is created here.
+    /// </summary>
+    [OnDeserializing]
+    private void OnDeserializing(StreamingContext context)
+    {
+        provider = new FTPProvider();
     }
 
     #region  Test Connector parameters

@@ -107,7 +107,7 @@ namespace FendaVia.Influx.Radcast.Panthere
 
             if(!isParsed)
             {
-                // Returning here leaves the unzipped temporary directory in place.
+                Directory.Delete(tempPath, true);
                 return null;
             }
 
@@ -115,19 +115,25 @@ namespace FendaVia.Influx.Radcast.Panthere
 
             // Read it
             PanthereZip zip = new PanthereZip(date);
-            foreach(string value in zippedFiles)
+            try
             {
-                // Read the single grid
-                PanthereGrid grid = ProcessSingleGrid(new FileInfo(value));
-
-                if(grid != null)
+                foreach(string value in zippedFiles)
                 {
-                    zip.Files.Add(grid);
+                    // Read the single grid
+                    PanthereGrid grid = ProcessSingleGrid(new FileInfo(value));
+
+                    if(grid != null)
+                    {
+                        zip.Files.Add(grid);
+                    }
                 }
             }
+            finally
+            {
+                // And delete it, also when a grid fails to parse
+                Directory.Delete(tempPath, true);
+            }
 
-            // And delete it
-            Directory.Delete(tempPath, true);
             return zip;
         }
 

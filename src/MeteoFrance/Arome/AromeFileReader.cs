@@ -102,8 +102,8 @@ namespace FendaVia.Influx.Radcast.MeteoFrance.Arome
 
             var matches = Regex.Match(fileName, NumberRegexPattern);
             var files = ZipHelper.UnZipFile(fileName, destDir, filter, true);
-            // When no timestamp parses, the function returns null and the extracted folder stays
-            // on disk.
+            // When no timestamp parses, the extracted folder is deleted and the function returns
+            // null.
             if (DateTime.TryParseExact(matches.Value, "yyyyMMddHHmmss", CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal, out var forecastDate))
             {
                 forecastDate = DateTime.SpecifyKind(forecastDate, DateTimeKind.Utc);
@@ -121,6 +121,7 @@ namespace FendaVia.Influx.Radcast.MeteoFrance.Arome
                 return forecastGrids;
             }
 
+            Directory.Delete(destDir, true);
             return null;
         }
 

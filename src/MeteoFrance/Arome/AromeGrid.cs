@@ -15,6 +15,7 @@ namespace FendaVia.Influx.Radcast.MeteoFrance.Arome
         {
             Columns = columns;
             Rows = rows;
+            Offset = offset;
             Datas = new double[Columns, Rows];
         }
 

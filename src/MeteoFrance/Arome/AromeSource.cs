@@ -22,8 +22,8 @@ namespace FendaVia.Influx.Radcast.MeteoFrance.Arome {
     [LocalizableDisplayName(typeof(Resources.AromeResources), "AromeSource")]
     public class AromeSource : InfluxTimeSeriesDataConnectorSource<SpatialField> {
         private static readonly TraceSource TraceSource = Consts.Create();
-        private readonly IFTPProvider provider;
-        private readonly IAromeFileAcquirer aromeFileAcquirer;
+        private IFTPProvider provider;
+        private IAromeFileAcquirer aromeFileAcquirer;
 
         /// <summary>
         /// Defaults are a three-hour look-back, no SSL and a forecast time shift of -3600 seconds,
@@ -38,6 +38,16 @@ namespace FendaVia.Influx.Radcast.MeteoFrance.Arome {
             // Added to the timestamp parsed from each file name. For example, a parsed 12:00
             // becomes 11:00.
             TimeOffsetSeconds = -3600;
+            aromeFileAcquirer = new AromeFileAcquirer();
+        }
+
+        /// <summary>
+        /// Deserialization skips the constructor, so the provider and the acquirer are created here.
+        /// </summary>
+        [OnDeserializing]
+        private void OnDeserializing(StreamingContext context)
+        {
+            provider = new FTPProvider();
             aromeFileAcquirer = new AromeFileAcquirer();
         }
 
@@ -227,7 +237,7 @@ namespace FendaVia.Influx.Radcast.MeteoFrance.Arome {
                 }
 
                 // Only files that were fully processed are moved. A file whose name already exists
-                // in the export folder is left in temp rather than overwritten.
+                // in the export folder is deleted from temp rather than overwritten.
                 if (Export && !string.IsNullOrWhiteSpace(ExportFolder))
                 {
                     var messageArchivage = string.Format(Resources.AromeResources.Archiving);
@@ -244,6 +254,10 @@ namespace FendaVia.Influx.Radcast.MeteoFrance.Arome {
                             if (!File.Exists(destFileName))
                             {
                                 File.Move(toDelete, destFileName);
+                            }
+                            else
+                            {
+                                File.Delete(toDelete);
                             }
                         }
                     }

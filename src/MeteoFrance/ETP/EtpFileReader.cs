@@ -83,11 +83,11 @@ namespace FendaVia.Influx.Radcast.MeteoFrance.ETP
                     while( !reader.EndOfStream )
                     {
                         var line = reader.ReadLine();
-                        // The header line is skipped by reading the next one. A header as the
-                        // final line would leave line null.
+                        // The header line is skipped, so a file holding only the header has no
+                        // data.
                         if( line.StartsWith( "LONGITUDE", StringComparison.InvariantCultureIgnoreCase ) )
                         {
-                            line = reader.ReadLine();
+                            continue;
                         }
 
                         // '?' is mapped back to the degree sign, because reading as ASCII turns

@@ -20,12 +20,12 @@ namespace FendaVia.Influx.Radcast.MeteoFrance.ETP
     public class EtpSource : Influx.TimeSeries.InfluxTimeSeriesDataConnectorSource<double>
     {
         /// <summary>
-        /// The FTP provider is created per source in the constructor and is never replaced
-        /// afterwards.
+        /// The FTP provider is created per source in the constructor, or on deserialization, and is
+        /// never replaced afterwards.
         /// </summary>
         private static readonly TraceSource TraceSource = Consts.Create();
 
-        private readonly IFTPProvider provider;
+        private IFTPProvider provider;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="EtpSource"/> class.
@@ -37,6 +37,15 @@ namespace FendaVia.Influx.Radcast.MeteoFrance.ETP
             MaximumAcquisitionHistory = TimeSpan.FromHours( 3 );
             this.provider = new FTPProvider();
             UseSsl = false;
+        }
+
+        /// <summary>
+        /// Deserialization skips the constructor, so the provider is created here.
+        /// </summary>
+        [OnDeserializing]
+        private void OnDeserializing( StreamingContext context )
+        {
+            this.provider = new FTPProvider();
         }
 
         /// <summary>
@@ -237,11 +246,15 @@ namespace FendaVia.Influx.Radcast.MeteoFrance.ETP
                     {
                         var localFileInfo = new FileInfo( localFile );
                         var desFileName = Path.Combine( ExportFolder, localFileInfo.Name );
-                        // A file already present in the export folder is neither overwritten nor
-                        // deleted, so it stays in the temp directory.
+                        // A file already present in the export folder is not overwritten; the
+                        // downloaded copy is deleted.
                         if( !File.Exists( desFileName ) )
                         {
                             File.Move( localFile, desFileName );
+                        }
+                        else
+                        {
+                            File.Delete( localFile );
                         }
                     }
                 }

@@ -81,11 +81,11 @@ namespace FendaVia.Influx.Radcast.MeteoFrance.Pluvio
                     while (!reader.EndOfStream)
                     {
                         var line = reader.ReadLine();
-                        // Skips a header line that starts with POSTE. If the header is the last
-                        // line, the next read returns null and the split throws.
+                        // Skips a header line that starts with POSTE, so a file holding only the
+                        // header has no data.
                         if (line.StartsWith("POSTE", StringComparison.InvariantCultureIgnoreCase))
                         {
-                            line = reader.ReadLine();
+                            continue;
                         }
                         // Only lines with exactly four non-empty fields are kept. A malformed date
                         // or number in such a line throws and fails the file.

@@ -23,7 +23,7 @@ namespace FendaVia.Influx.Radcast.MeteoFrance.Pluvio
         #region Private Fields
 
         private static readonly TraceSource TraceSource = Consts.Create();
-        private readonly IFTPProvider provider;
+        private IFTPProvider provider;
 
         #endregion Private Fields
 
@@ -37,6 +37,15 @@ namespace FendaVia.Influx.Radcast.MeteoFrance.Pluvio
             this.provider = new FTPProvider();
             this.UseSsl = false;
         }        
+
+        /// <summary>
+        /// Deserialization skips the constructor, so the provider is created here.
+        /// </summary>
+        [OnDeserializing]
+        private void OnDeserializing(StreamingContext context)
+        {
+            this.provider = new FTPProvider();
+        }
         #endregion Public Constructors
 
         #region Public Properties
@@ -170,8 +179,7 @@ namespace FendaVia.Influx.Radcast.MeteoFrance.Pluvio
                 context.AddError(new ObjectValidationError(ObjectValidationErrorType.Explicit, "The url must be set"));
             }
 
-            // An empty PosteFilter passes validation; only null is rejected.
-            if (this.PosteFilter == null)
+            if (string.IsNullOrWhiteSpace(this.PosteFilter))
             {
                 context.AddError(new ObjectValidationError(ObjectValidationErrorType.Explicit, "The poste must be set"));
             }
@@ -264,10 +272,14 @@ namespace FendaVia.Influx.Radcast.MeteoFrance.Pluvio
                         var info = new FileInfo(handledFilePath);
                         var exportFilePath = Path.Combine(this.ExportFolder, info.Name);
                         // A file already present in the export folder is not overwritten; the
-                        // downloaded copy stays in the temporary directory.
+                        // downloaded copy is deleted.
                         if (!File.Exists(exportFilePath))
                         {
                             File.Move(handledFilePath, exportFilePath);
+                        }
+                        else
+                        {
+                            File.Delete(handledFilePath);
                         }
                     }
                 }

@@ -154,14 +154,23 @@ namespace FendaVia.Influx.Radcast.MeteoFrance.WeatherForecast.File
                     {
                         // Each row is a standalone "prev" fragment; every child element becomes a
                         // name/value pair, and an empty element gets a null value.
-                        while (reader.Read() && !reader.EOF)
+                        bool onElement = false;
+                        while ((onElement || reader.Read()) && !reader.EOF)
                         {
+                            onElement = false;
                             if (reader.NodeType == XmlNodeType.Element)
                             {
                                 LineContent content = new LineContent
                                 {
                                     Property = reader.Name,
                                 };
+
+                                // An empty element such as <RR/> has no content or end tag to read.
+                                if (reader.IsEmptyElement)
+                                {
+                                    contents.Add(content);
+                                    continue;
+                                }
 
                                 reader.Read();
                                 if (reader.NodeType == XmlNodeType.Text)
@@ -173,6 +182,12 @@ namespace FendaVia.Influx.Radcast.MeteoFrance.WeatherForecast.File
                                 {
                                     content.Value = null;
                                     contents.Add(content);
+                                }
+                                else
+                                {
+                                    // A child that directly follows its parent's tag is read on
+                                    // the next pass.
+                                    onElement = reader.NodeType == XmlNodeType.Element;
                                 }
                             }
                         }
@@ -224,7 +239,9 @@ namespace FendaVia.Influx.Radcast.MeteoFrance.WeatherForecast.File
                 {
                     if (reader.Name == "prev")
                     {
-                        if (reader.NodeType == XmlNodeType.Element)
+                        // ReadOuterXml leaves the reader on the node after the row, which may be
+                        // the next row.
+                        while (reader.NodeType == XmlNodeType.Element && reader.Name == "prev")
                         {
                             var content = reader.ReadOuterXml();
                             result.Add(content.Replace("\n", string.Empty));
