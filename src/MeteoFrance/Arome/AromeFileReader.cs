@@ -28,17 +28,17 @@ namespace FendaVia.Influx.Radcast.MeteoFrance.Arome
             try
             {
                 TraceSource.TraceInformation(Resources.AromeResources.ProcessingFile, fileName);
-                var g = ReadZip(fileName, source.GridNameFilter);
-                if (g == null)
+                var forecastGrids = ReadZip(fileName, source.GridNameFilter);
+                if (forecastGrids == null)
                 {
                     return null;
                 }
 
                 // Each sample time is the shifted forecast date plus the grid's offset in hours.
                 // For example, 11:00 with offset 3 gives 14:00.
-                var fcdt = g.ForecastDate.AddSeconds(source.TimeOffsetSeconds);
+                var fcdt = forecastGrids.ForecastDate.AddSeconds(source.TimeOffsetSeconds);
                 var records = new List<DataSample<SpatialField>>();
-                foreach (var grid in g.Grids)
+                foreach (var grid in forecastGrids.Grids)
                 {
                     var data = new SpatialField(grid.Columns, grid.Rows);
                     for (var x = 0; x < grid.Columns; x++)

@@ -186,10 +186,10 @@ namespace FendaVia.Influx.Radcast.MeteoFrance.ETP
             var ctx = new FTPContext( this.Username, this.Password, this.Url, this.UseSsl, context, downloadTask, this.UseProxy );
             // Only files the provider matches against retrieveDate and FileNameFilter are listed
             // and downloaded.
-            var desList = this.provider.GetFiles( ctx, retrieveDate, this.FileNameFilter );
-            task.ReportProgress( 20, string.Format( FendaVia.Influx.Radcast.MeteoFrance.ETP.Resources.EtpResources.QueryingFiles, desList.Count ) );
-            TraceSource.TraceInformation( string.Format( FendaVia.Influx.Radcast.MeteoFrance.ETP.Resources.EtpResources.QueryingFiles, desList.Count ) );
-            var localFilesNameCollection = this.provider.DownloadFilesTo( ctx, desList, InfluxEnvironment.TempDirectory, false );
+            var filesToDownload = this.provider.GetFiles( ctx, retrieveDate, this.FileNameFilter );
+            task.ReportProgress( 20, string.Format( FendaVia.Influx.Radcast.MeteoFrance.ETP.Resources.EtpResources.QueryingFiles, filesToDownload.Count ) );
+            TraceSource.TraceInformation( string.Format( FendaVia.Influx.Radcast.MeteoFrance.ETP.Resources.EtpResources.QueryingFiles, filesToDownload.Count ) );
+            var localFilesNameCollection = this.provider.DownloadFilesTo( ctx, filesToDownload, InfluxEnvironment.TempDirectory, false );
             downloadTask.ReportEnd();
 
             var localFiles = new List<string>();
